@@ -1,0 +1,104 @@
+/*
+ * Shares a local image to Instagram through native functions linked into the app binary. Readiness
+ * comes from the native availability check. A share only checks that the file exists before it
+ * hands the caption and path to native code. Results from native code reach the game through a
+ * ShareCallbackObject component, whose event is forwarded to the stored result callback.
+ */
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using Talbefen.Data.Profiles;
+using Talbefen.Extensions.Utilities;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Talbefen.Extensions.Social
+{
+    public class ShareProviderInstagram  : IShareProvider
+    {
+        Action<ShareResult, string> _resultCallback;
+        ShareCallbackObject<ShareProviderInstagram> _feedbackObject;
+
+        public ShareProviderInstagram()
+        {
+        }
+
+        /// <summary>
+        /// "__Internal" binds these declarations to functions statically linked into the app rather
+        /// than to a separate library.
+        /// </summary>
+        [DllImport("__Internal")]
+        static extern bool TalbefenInstagramSetUnityCallback(string callbackFunction, string gameObjectName);
+
+        [DllImport("__Internal")]
+        static extern bool TalbefenInstagramIsAvailable();
+
+        [DllImport("__Internal")]
+        static extern bool TalbefenInstagramPostImage(string message, string imagePath);
+
+        public bool IsLoggedInForShare 
+        {
+            get 
+            {
+                return TalbefenInstagramIsAvailable();
+            }
+        }
+
+        /// <summary>
+        /// For an existing file this returns true once the native post is requested, whatever the
+        /// native call returns; a missing file returns false with no callback. fileDisplayName and
+        /// hashTag are not passed on.
+        /// </summary>
+        public bool ShareLocalImage(string filePath, string fileDisplayName, string message, string hashTag, Action<ShareResult, string> resultCallback)
+        {
+            _resultCallback = resultCallback;
+
+            if (File.Exists(filePath))
+            {
+                TalbefenInstagramPostImage(message, filePath);
+                return true;
+            }
+
+            return false;
+        }
+
+        void TriggerResultCallback(ShareResult success, string message)
+        {
+            if (_resultCallback != null)
+            {
+                _resultCallback(success, message);
+            }
+        }
+
+        void EnsureShareObject()
+        {
+            // Reuses any callback component already in the scene; otherwise it creates a new
+            // GameObject to host one.
+            _feedbackObject = UnityEngine.Object.FindObjectOfType<ShareCallbackObject<ShareProviderInstagram>>();
+
+            if (_feedbackObject == null)
+            {
+                GameObject go = new GameObject("TwitterFeedbackObject");
+                _feedbackObject = go.AddComponent<ShareCallbackObject<ShareProviderInstagram>>();
+            }
+
+            if (_feedbackObject == null)
+            {
+                Debug.LogError("Unable to create Instagram Share Object");
+                return;
+            }
+
+            _feedbackObject.Initialise(this);
+            // Each call adds another subscription, so repeated calls on the same instance would
+            // forward one native result several times.
+            _feedbackObject.OnResultReceived += HandleOnResultReceived;
+            TalbefenInstagramSetUnityCallback(_feedbackObject.name, "OnResultCallback");
+        }
+
+        void HandleOnResultReceived(ShareProviderInstagram originalObject, string ActionName, ShareResult result, string reason, string data)
+        {
+            // Only the result and reason are forwarded; the action name and data are dropped.
+            TriggerResultCallback(result, reason);
+        }
+    }
+}
