@@ -1,0 +1,293 @@
+// Stand-in for the Unity engine's object model (Object, GameObject, Component, Transform, Behaviour,
+// MonoBehaviour): not the engine; a plain working replacement so the game's code runs outside Unity.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        internal bool _destroyed;
+        public virtual string name { get; set; }
+
+        static bool Alive(Object o) => (object)o != null && !o._destroyed;
+        public static implicit operator bool(Object o) => Alive(o);
+        public static bool operator ==(Object a, Object b) => !Alive(a) || !Alive(b) ? !Alive(a) && !Alive(b) : ReferenceEquals(a, b);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object o) => o is Object u ? this == u : o == null && !Alive(this);
+        public override int GetHashCode() => base.GetHashCode();
+        public override string ToString() => $"{name} ({GetType().Name})";
+        public int GetInstanceID() => base.GetHashCode();
+
+        public static void Destroy(Object obj, float t = 0f) => HostLoop.QueueDestroy(obj, t);
+        public static void DestroyImmediate(Object obj) => HostLoop.DestroyNow(obj);
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject._keep = true;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            HostLoop.Objects.Where(g => g.activeInHierarchy && !g._destroyed)
+                .SelectMany(g => g._components).OfType<T>().Where(c => !c._destroyed).ToArray();
+
+        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            if (original is GameObject go) return (T)(Object)Clone(go, parent);
+            if (original is Component c) return (T)(Object)Clone(c.gameObject, parent).GetComponent(c.GetType());
+            var copy = (T)original.MemberwiseClone();
+            copy.name = original.name + "(Clone)";
+            return copy;
+        }
+
+        static GameObject Clone(GameObject src, Transform parent)
+        {
+            var go = new GameObject(src.name + (parent == null ? "(Clone)" : ""));
+            go._active = false;
+            go.tag = src.tag;
+            go.layer = src.layer;
+            if (parent != null) go.transform.SetParent(parent, false);
+            go.transform.localPosition = src.transform.localPosition;
+            go.transform.localScale = src.transform.localScale;
+            foreach (var c in src._components.Where(c => !(c is Transform)))
+            {
+                var copy = (Component)c.MemberwiseClone();
+                copy._go = go;
+                go._components.Add(copy);
+                if (copy is MonoBehaviour mb) { mb._awoken = false; mb._started = false; HostLoop.Behaviours.Add(mb); }
+            }
+            foreach (var child in src.transform._children.ToList())
+                Clone(child.gameObject, go.transform).name = child.gameObject.name;
+            go.SetActive(src.activeSelf);
+            return go;
+        }
+    }
+
+    public class GameObject : Object
+    {
+        internal readonly List<Component> _components = new List<Component>();
+        internal bool _active = true, _keep;
+        public string tag = "Untagged";
+        public int layer;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            var t = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
+            t._go = this;
+            _components.Add(t);
+            HostLoop.Objects.Add(this);
+            foreach (var c in components.Where(c => c != typeof(RectTransform) && c != typeof(Transform))) AddComponent(c);
+        }
+
+        public Transform transform => (Transform)_components[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => _active;
+        public bool activeInHierarchy => _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool CompareTag(string t) => tag == t;
+
+        public void SetActive(bool value)
+        {
+            if (_active == value) return;
+            bool before = activeInHierarchy;
+            _active = value;
+            if (before != activeInHierarchy) HostLoop.ActivationChanged(this, !before);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type)
+        {
+            if (type == typeof(RectTransform))
+            {
+                if (transform is RectTransform r) return r;
+                var old = transform;
+                var rt = new RectTransform { _go = this };
+                rt.CopyFrom(old);
+                _components[0] = rt;
+                return rt;
+            }
+            var c = (Component)Activator.CreateInstance(type, true);
+            c._go = this;
+            _components.Add(c);
+            if (c is MonoBehaviour mb)
+            {
+                HostLoop.Behaviours.Add(mb);
+                if (activeInHierarchy) HostLoop.Wake(mb);
+            }
+            return c;
+        }
+
+        public T GetComponent<T>() => _components.OfType<T>().FirstOrDefault();
+        public Component GetComponent(Type t) => _components.FirstOrDefault(t.IsInstanceOfType);
+        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
+            Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g._components.OfType<T>()).ToArray();
+        public T GetComponentInParent<T>(bool includeInactive = false)
+        {
+            for (var t = transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                {
+                    var c = t.gameObject.GetComponent<T>();
+                    if (c != null) return c;
+                }
+            return default;
+        }
+
+        internal static IEnumerable<GameObject> Tree(GameObject g) =>
+            new[] { g }.Concat(g.transform._children.ToList().SelectMany(c => Tree(c.gameObject)));
+
+        public static GameObject Find(string name)
+        {
+            var live = HostLoop.Objects.Where(g => !g._destroyed && g.activeInHierarchy);
+            if (!name.Contains('/')) return live.FirstOrDefault(g => g.name == name);
+            var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+            foreach (var root in live.Where(g => g.transform.parent == null && g.name == parts[0]))
+            {
+                var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+        public static GameObject[] FindGameObjectsWithTag(string tag) =>
+            HostLoop.Objects.Where(g => !g._destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
+    }
+
+    public class Component : Object
+    {
+        internal GameObject _go;
+        public GameObject gameObject => _go;
+        public Transform transform => _go.transform;
+        public override string name { get => _go.name; set => _go.name = value; }
+        public string tag { get => _go.tag; set => _go.tag = value; }
+        public bool CompareTag(string t) => _go.tag == t;
+        public T GetComponent<T>() => _go.GetComponent<T>();
+        public Component GetComponent(Type t) => _go.GetComponent(t);
+        public T[] GetComponents<T>() => _go.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
+    }
+
+    /// <summary>Hierarchy node. World position is the parent's world position plus the local position.</summary>
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform _parent;
+        internal readonly List<Transform> _children = new List<Transform>();
+        public Vector3 localPosition;
+        public Vector3 localScale = Vector3.one;
+        public Quaternion localRotation = Quaternion.identity;
+
+        internal virtual void CopyFrom(Transform o)
+        {
+            _parent = o._parent;
+            if (_parent != null) _parent._children[_parent._children.IndexOf(o)] = this;
+            _children.AddRange(o._children);
+            foreach (var c in _children) c._parent = this;
+            localPosition = o.localPosition; localScale = o.localScale; localRotation = o.localRotation;
+        }
+
+        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform root => _parent == null ? this : _parent.root;
+        public int childCount => _children.Count;
+        public Transform GetChild(int i) => _children[i];
+        public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
+
+        public Vector3 position
+        {
+            get => _parent == null ? localPosition : _parent.position + localPosition;
+            set => localPosition = _parent == null ? value : value - _parent.position;
+        }
+        public Quaternion rotation { get => localRotation; set => localRotation = value; }
+        public Vector3 eulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => eulerAngles; set => eulerAngles = value; }
+        public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            var world = position;
+            bool wasActive = gameObject.activeInHierarchy;
+            _parent?._children.Remove(this);
+            _parent = p;
+            p?._children.Add(this);
+            if (worldPositionStays) position = world;
+            if (wasActive != gameObject.activeInHierarchy) HostLoop.ActivationChanged(gameObject, !wasActive);
+        }
+
+        public Transform Find(string path)
+        {
+            var t = this;
+            foreach (var part in path.Split('/'))
+                if ((t = t._children.FirstOrDefault(c => c.gameObject.name == part)) == null) return null;
+            return t;
+        }
+
+        public bool IsChildOf(Transform p) => this == p || (_parent != null && _parent.IsChildOf(p));
+        public int GetSiblingIndex() => _parent == null ? HostLoop.Objects.Where(g => g.transform._parent == null).ToList().IndexOf(gameObject) : _parent._children.IndexOf(this);
+        public void SetSiblingIndex(int i)
+        {
+            if (_parent == null) return;
+            _parent._children.Remove(this);
+            _parent._children.Insert(Math.Max(0, Math.Min(i, _parent._children.Count)), this);
+        }
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void DetachChildren() { foreach (var c in _children.ToList()) c.SetParent(null); }
+        public void Translate(Vector3 v) => localPosition += v;
+    }
+
+    public class Behaviour : Component
+    {
+        bool _enabled = true;
+        public bool enabled
+        {
+            get => _enabled;
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                if (this is MonoBehaviour mb && mb._awoken && gameObject.activeInHierarchy)
+                    HostLoop.Call(mb, value ? "OnEnable" : "OnDisable");
+            }
+        }
+        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool _awoken, _started;
+
+        public Coroutine StartCoroutine(IEnumerator routine) => HostLoop.Start(this, routine);
+        public void StopCoroutine(Coroutine c) => c?.Stop();
+        public void StopCoroutine(IEnumerator routine) { foreach (var c in HostLoop.Routines.Where(c => c._routine == routine).ToList()) c.Stop(); }
+        public void StopAllCoroutines() { foreach (var c in HostLoop.Routines.Where(c => c._owner == this).ToList()) c.Stop(); }
+
+        public void Invoke(string method, float time) => InvokeRepeating(method, time, -1f);
+        public void InvokeRepeating(string method, float time, float repeatRate) => StartCoroutine(Invoker(method, time, repeatRate));
+        public void CancelInvoke() { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke != null).ToList()) c.Stop(); }
+        public void CancelInvoke(string method) { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke == method).ToList()) c.Stop(); }
+        public bool IsInvoking(string method) => HostLoop.Routines.Any(c => c._owner == this && c._invoke == method);
+
+        IEnumerator Invoker(string method, float time, float repeat)
+        {
+            HostLoop.Routines.Last()._invoke = method;
+            yield return new WaitForSeconds(time);
+            do
+            {
+                HostLoop.Call(this, method);
+                if (repeat >= 0) yield return new WaitForSeconds(repeat);
+            } while (repeat >= 0);
+        }
+
+        public static void print(object message) => Debug.Log(message);
+    }
+}
