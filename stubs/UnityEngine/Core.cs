@@ -272,14 +272,17 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (var c in HostLoop.Routines.Where(c => c._owner == this).ToList()) c.Stop(); }
 
         public void Invoke(string method, float time) => InvokeRepeating(method, time, -1f);
-        public void InvokeRepeating(string method, float time, float repeatRate) => StartCoroutine(Invoker(method, time, repeatRate));
+        public void InvokeRepeating(string method, float time, float repeatRate)
+        {
+            var c = StartCoroutine(Invoker(method, time, repeatRate));
+            if (c != null) c._invoke = method;
+        }
         public void CancelInvoke() { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke != null).ToList()) c.Stop(); }
         public void CancelInvoke(string method) { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke == method).ToList()) c.Stop(); }
         public bool IsInvoking(string method) => HostLoop.Routines.Any(c => c._owner == this && c._invoke == method);
 
         IEnumerator Invoker(string method, float time, float repeat)
         {
-            HostLoop.Routines.Last()._invoke = method;
             yield return new WaitForSeconds(time);
             do
             {

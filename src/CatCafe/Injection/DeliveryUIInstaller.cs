@@ -5,10 +5,12 @@
  */
 namespace CatCafe.Injection
 {
+    using CatCafe.Data;
     using CatCafe.Managers;
     using CatCafe.UI;
     using CatCafe.UI.Delivery;
     using CatCafe.UI.Panel;
+    using Spine;
     using Spine.Unity;
     using UnityEngine;
     using UnityEngine.UI;
@@ -16,6 +18,9 @@ namespace CatCafe.Injection
 
     public static class DeliveryUIInstaller
     {
+        /// <summary>The customer skeleton's slots; each slot's template attachment has its name.</summary>
+        private static readonly string[] CustomerSlots = { "Head", "Hair", "Body", "Neck_A", "Neck_B" };
+
         public static void InstallBindings(DiContainer container)
         {
             container.Bind<PartLookupManager>().AsSingle();
@@ -29,8 +34,8 @@ namespace CatCafe.Injection
 
         private static MenuBarPanel BuildMenuBar(DiContainer container)
         {
-            GameObject menuBar = new GameObject("MenuBarPanel");
-            menuBar.AddComponent<RectTransform>().sizeDelta = new Vector2(1080f, 160f);
+            GameObject menuBar = new GameObject("MenuBarPanel", typeof(RectTransform));
+            menuBar.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 160f);
             Object.DontDestroyOnLoad(menuBar);
             return container.InstantiateComponent<MenuBarPanel>(menuBar);
         }
@@ -70,8 +75,24 @@ namespace CatCafe.Injection
             Child<ParticleSystem>(movingHeart, "Particles");
 
             Transform catAndCustomerRoot = Child(note.transform, "CatAndCustomerRoot").transform;
-            Child<SkeletonAnimation>(catAndCustomerRoot, "CatAnimation");
-            Child<SkeletonAnimation>(catAndCustomerRoot, "CustomerAnimation");
+            // The skeletons' data stands in for the art: a skin per cat, and for the customer one
+            // slot per part slot with a template attachment in skin "1" and an atlas material.
+            SkeletonData catData = Child<SkeletonAnimation>(catAndCustomerRoot, "CatAnimation").SkeletonDataAsset.skeletonData;
+
+            foreach (CatItemData cat in container.Resolve<DataManager>().CatsDB.Items)
+                catData.Skins.Add(new Skin(cat.ResourceTag));
+
+            SkeletonDataAsset customerAsset = Child<SkeletonAnimation>(catAndCustomerRoot, "CustomerAnimation").SkeletonDataAsset;
+            customerAsset.atlasAssets = new[] { new AtlasAssetBase { materials = new[] { new Material(Shader.Find("Spine/Skeleton")) } } };
+            Skin templateSkin = new Skin("1");
+
+            foreach (string slot in CustomerSlots)
+            {
+                customerAsset.skeletonData.Slots.Add(new SlotData(customerAsset.skeletonData.Slots.Count, slot));
+                templateSkin.AddAttachment(customerAsset.skeletonData.Slots.Count - 1, slot, new Attachment(slot));
+            }
+
+            customerAsset.skeletonData.Skins.Add(templateSkin);
             Child<Camera>(catAndCustomerRoot, "CatCamera");
 
             return container.InstantiateComponent<CustomerNote>(note);
@@ -79,8 +100,7 @@ namespace CatCafe.Injection
 
         private static GameObject Child(Transform parent, string name)
         {
-            GameObject child = new GameObject(name);
-            child.AddComponent<RectTransform>();
+            GameObject child = new GameObject(name, typeof(RectTransform));
             child.transform.SetParent(parent, false);
             return child;
         }

@@ -1,20 +1,22 @@
 /*
- * Looks up the game's strings by key from the table below; a key with no entry is shown as it is.
+ * Looks up the game's strings (DataManager's table, from GameData.json and downloaded content) by
+ * key; a key with no entry is shown as it is.
  */
 namespace CatCafe.Managers
 {
-    using System.Collections.Generic;
-
     public class LocalizationManager
     {
-        private readonly Dictionary<string, string> _strings = new Dictionary<string, string>
+        private readonly DataManager _dataManager;
+
+        public LocalizationManager(DataManager dataManager)
         {
-        };
+            this._dataManager = dataManager;
+        }
 
         public string GetString(string key)
         {
             string value;
-            return this._strings.TryGetValue(key, out value) ? value : key;
+            return this._dataManager.Strings.TryGetValue(key, out value) ? value : key;
         }
     }
 }
