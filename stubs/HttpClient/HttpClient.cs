@@ -1,7 +1,8 @@
 /*
  * Stand-in for the CI.HttpClient Unity package (not served by any registry): sends real requests
  * through System.Net.Http and, like the package, hands each response to its callback on the main
- * thread, here from a UnityEngine.HostLoop frame. Only the members the project calls.
+ * thread, here from a UnityEngine.HostLoop frame. That frame waits (up to ten seconds) for the
+ * requests in flight, so the host's frames need no real time. Only the members the project calls.
  */
 using System;
 using System.Collections.Concurrent;
@@ -9,6 +10,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 namespace CI.HttpClient
@@ -43,6 +45,7 @@ namespace CI.HttpClient
     {
         private static readonly System.Net.Http.HttpClient _client = new System.Net.Http.HttpClient();
         private static readonly ConcurrentQueue<Action> _mainThread = new ConcurrentQueue<Action>();
+        private static int _inFlight;
 
         /// <summary>Headers sent with every request of this client.</summary>
         public Dictionary<string, string> Headers { get; } = new Dictionary<string, string>();
@@ -63,6 +66,7 @@ namespace CI.HttpClient
             HostLoop.OnFrame -= Dispatch;
             HostLoop.OnFrame += Dispatch;
             var response = new HttpResponseMessage<T>();
+            Interlocked.Increment(ref _inFlight);
             try
             {
                 var request = new HttpRequestMessage(method, uri) { Content = content?.Build() };
@@ -81,10 +85,12 @@ namespace CI.HttpClient
             {
             }
             if (callback != null) _mainThread.Enqueue(() => callback(response));
+            Interlocked.Decrement(ref _inFlight);
         }
 
         private static void Dispatch()
         {
+            SpinWait.SpinUntil(() => Volatile.Read(ref _inFlight) == 0, 10000);
             while (_mainThread.TryDequeue(out var action))
             {
                 try
