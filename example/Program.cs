@@ -76,7 +76,7 @@ public static class Program
         shareIncentive.ForceIncentivisedShareRewardActive();
         Step($"Active: {shareIncentive.IsSharingIncentiveActive()}, reward {shareIncentive.GetIncentivisedShareReward()} SC");
         shareIncentive.GiveSnapshotIncentive();
-        Step($"SC now {inventory.GetCurrency(Currency.SC)}");
+        Step($"SC now {inventory.GetCurrency(Currency.SC)}, incentive active: {shareIncentive.IsSharingIncentiveActive()}");
 
         Step("Share an image");
         string image = Path.Combine(dataPath, "snapshot.png");
@@ -98,9 +98,9 @@ public static class Program
         HostLoop.RunFrames(2);
         note.SetupNote(true);
         long heartsBefore = inventory.GetCurrency(Currency.Hearts);
-        note.CreateCollectibleWithoutAnimationPlaying();
-        HostLoop.RunSeconds(2f);
-        Step($"Note collected: hearts {heartsBefore} -> {inventory.GetCurrency(Currency.Hearts)}, collectibles left {world.WorldInstance.Collectibles.Count}");
+        note.DoCollectionAnimation(left);
+        HostLoop.RunSeconds(6f);
+        Step($"Note collected: hearts {heartsBefore} -> {inventory.GetCurrency(Currency.Hearts)}, note gone: {note == null}");
 
         Step("Delivery buttons");
         var deliveries = container.Resolve<DeliveryManager>();
@@ -124,6 +124,7 @@ public static class Program
 
         Step("Buy an HC pack (the store stand-in answers unpaid)");
         var store = container.Resolve<StorefrontManager>();
+        Step($"Price: {container.Resolve<UPlatform.IAPManager>().getLocalisedPriceString("hc_pack_small")}");
         store.Purchase("hc_pack_small");
         HostLoop.RunSeconds(1f);
         Step($"Purchase error: {store.LastPurchaseError}, HC {inventory.GetCurrency(Currency.HC)}");

@@ -27,7 +27,6 @@ namespace CatCafe.Injection
             Container.Bind<PlatformServer<WorldInstance, CatCafePublicData>>().FromMethod(c => new PlatformServer<WorldInstance, CatCafePublicData>(Settings.PlatformServerUrl)).AsSingle();
             Container.Bind<IPlatformServer>().FromMethod(c => c.Resolve<PlatformServer<WorldInstance, CatCafePublicData>>()).AsSingle();
             Container.Bind<IAPManager>().FromNewComponentOnNewGameObject().AsSingle();
-            Container.Bind<TestTalbefenIAPManager>().FromNewComponentOnNewGameObject().AsSingle();
             Container.Bind<StorefrontManager>().AsSingle();
             Container.Bind<ITalbefenStorefront>().FromMethod(c => c.Resolve<StorefrontManager>()).AsSingle();
             Container.Bind<PersistenceManager>().FromNewComponentOnNewGameObject().AsSingle();

@@ -17,6 +17,5 @@ namespace CatCafe.Injection
         public int BuildNumber = 1;
         public bool DownloadDLC = true;
         public string PlatformServerUrl = "http://localhost:8080/";
-        public bool UseTestStore;
     }
 }

@@ -1,11 +1,9 @@
 /*
- * The game's storefront: the HC packs it sells, run through the store in use (the test store or
- * Unity IAP with the platform server). A completed purchase grants the pack's HC; a failure is
- * logged and kept as LastPurchaseError.
+ * The game's storefront: the HC packs it sells, run through Unity IAP with the platform server. A
+ * completed purchase grants the pack's HC; a failure is logged and kept as LastPurchaseError.
  */
 using System.Collections.Generic;
 using CatCafe.Enums;
-using CatCafe.Injection;
 using UnityEngine;
 using UPlatform;
 using Zenject;
@@ -23,38 +21,27 @@ namespace CatCafe.Managers
         };
 
         private InventoryManager _inventoryManager;
-        private GlobalSettings _globalSettings;
         private IAPManager _iapManager;
-        private TestTalbefenIAPManager _testStore;
         private IPlatformServer _platformServer;
 
         public IAPErrors? LastPurchaseError { get; private set; }
 
         [Inject]
-        private void Initialize(InventoryManager inventoryManager, GlobalSettings globalSettings, IAPManager iapManager,
-                                TestTalbefenIAPManager testStore, IPlatformServer platformServer)
+        private void Initialize(InventoryManager inventoryManager, IAPManager iapManager, IPlatformServer platformServer)
         {
             _inventoryManager = inventoryManager;
-            _globalSettings = globalSettings;
             _iapManager = iapManager;
-            _testStore = testStore;
             _platformServer = platformServer;
         }
 
         public void InitialisePurchasing()
         {
-            if (_globalSettings.UseTestStore)
-                _testStore.InitialisePurchasing(this);
-            else
-                _iapManager.InitialisePurchasing(this, _platformServer);
+            _iapManager.InitialisePurchasing(this, _platformServer);
         }
 
         public void Purchase(string sku)
         {
-            if (_globalSettings.UseTestStore)
-                _testStore.PurchaseProduct(sku);
-            else
-                _iapManager.PurchaseProduct(sku);
+            _iapManager.PurchaseProduct(sku);
         }
 
         public List<string> GetConsumableSkus()
