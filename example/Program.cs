@@ -62,7 +62,12 @@ public static class Program
             return 1;
         }
         Step($"Main scene running: account {container.Resolve<PlayerAccountManager>().AccountID}, " +
-             $"SC {inventory.GetCurrency(Currency.SC)}, HC {inventory.GetCurrency(Currency.HC)}");
+             $"SC {inventory.GetCurrency(Currency.SC)}, HC {inventory.GetCurrency(Currency.HC)} " +
+             $"(the server's HC balance: {server.GetAccount(container.Resolve<PlayerAccountManager>().AccountID).hc})");
+        var cache = new UPlatform.ReturnedDataSerialiser(true);
+        Step("Cached replies read back: login names this account: " +
+             cache.Deserialise(UPlatform.Constants.CacheFileNames["LOGIN_DATA"]).Contains(container.Resolve<PlayerAccountManager>().AccountID) +
+             ", user data holds " + cache.Deserialise(UPlatform.Constants.CacheFileNames["USER_DATA"]).Length + " characters");
         HostLoop.RunSeconds(5f);
 
         Step("Pause and resume");
