@@ -62,13 +62,17 @@ namespace CatCafe.Tests
         }
 
         [Fact]
-        public void LocalSavesSkipTheMailLoop()
+        public void LocalSavesAreLoadedFromTheFileAndSkipTheMailLoop()
         {
-            using (var game = new TestGame(settings => settings.SaveLocally = true).Start())
+            var first = new TestGame(settings => settings.SaveLocally = true).Start();
+            first.Server.AddMail(first.AccountID, "{\"mailType\":2,\"amount\":30,\"data\":\"\",\"message\":\"Gift\"}");
+            HostLoop.RunSeconds(first.Settings.CheckMailFrequency + 3f);
+            Assert.Equal(200, first.Get<InventoryManager>().GetCurrency(Currency.SC));
+            first.Get<InventoryManager>().ModifyCurrency(Currency.SC, 55);
+            first.GameManager.SaveFromLogout();
+            using (var second = new TestGame(settings => settings.SaveLocally = true, first).Start())
             {
-                game.Server.AddMail(game.AccountID, "{\"mailType\":2,\"amount\":30,\"data\":\"\",\"message\":\"Gift\"}");
-                HostLoop.RunSeconds(game.Settings.CheckMailFrequency + 3f);
-                Assert.Equal(200, game.Get<InventoryManager>().GetCurrency(Currency.SC));
+                Assert.Equal(255, second.Get<InventoryManager>().GetCurrency(Currency.SC));
             }
         }
 
