@@ -49,14 +49,12 @@ namespace Spine
         public void SetSkin(Skin skin) => Skin = skin;
         public void SetSkin(string name) => Skin = Data.FindSkin(name) ?? throw new ArgumentException("Skin not found: " + name, nameof(name));
         public void SetSlotsToSetupPose() { }
-        public void SetToSetupPose() { }
     }
 
     public class AnimationState
     {
         public float TimeScale { get; set; } = 1f;
         public string Current { get; private set; }
-        public void SetAnimation(int trackIndex, string animationName, bool loop) => Current = animationName;
     }
 }
 

@@ -20,10 +20,8 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Object u ? this == u : o == null && !Alive(this);
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => $"{name} ({GetType().Name})";
-        public int GetInstanceID() => base.GetHashCode();
 
         public static void Destroy(Object obj, float t = 0f) => HostLoop.QueueDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => HostLoop.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -156,7 +154,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             HostLoop.Objects.Where(g => !g._destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
     }
@@ -178,7 +175,7 @@ namespace UnityEngine
     }
 
     /// <summary>Hierarchy node. World position is the parent's world position plus the local position.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -199,17 +196,13 @@ namespace UnityEngine
         public Transform root => _parent == null ? this : _parent.root;
         public int childCount => _children.Count;
         public Transform GetChild(int i) => _children[i];
-        public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 
         public Vector3 position
         {
             get => _parent == null ? localPosition : _parent.position + localPosition;
             set => localPosition = _parent == null ? value : value - _parent.position;
         }
-        public Quaternion rotation { get => localRotation; set => localRotation = value; }
         public Vector3 eulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => eulerAngles; set => eulerAngles = value; }
-        public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -231,7 +224,6 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p) => this == p || (_parent != null && _parent.IsChildOf(p));
         public int GetSiblingIndex() => _parent == null ? HostLoop.Objects.Where(g => g.transform._parent == null).ToList().IndexOf(gameObject) : _parent._children.IndexOf(this);
         public void SetSiblingIndex(int i)
         {
@@ -240,9 +232,6 @@ namespace UnityEngine
             _parent._children.Insert(Math.Max(0, Math.Min(i, _parent._children.Count)), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void DetachChildren() { foreach (var c in _children.ToList()) c.SetParent(null); }
-        public void Translate(Vector3 v) => localPosition += v;
     }
 
     public class Behaviour : Component
@@ -279,7 +268,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke != null).ToList()) c.Stop(); }
         public void CancelInvoke(string method) { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke == method).ToList()) c.Stop(); }
-        public bool IsInvoking(string method) => HostLoop.Routines.Any(c => c._owner == this && c._invoke == method);
 
         IEnumerator Invoker(string method, float time, float repeat)
         {
@@ -291,6 +279,5 @@ namespace UnityEngine
             } while (repeat >= 0);
         }
 
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -249,7 +249,6 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float seconds) { _seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -315,14 +314,10 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)_time;
         public static double timeAsDouble => _time;
-        public static float unscaledTime => (float)_unscaled;
         public static double unscaledTimeAsDouble => _unscaled;
-        public static float realtimeSinceStartup => (float)_unscaled;
-        public static float timeSinceLevelLoad => (float)(_time - LevelLoadTime);
         internal static double LevelLoadTime;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float dt)
         {
@@ -353,16 +348,10 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> Down = new HashSet<KeyCode>();
         public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 mousePosition { get; set; }
-        public static int touchCount => 0;
 
         /// <summary>Host hook: the key reads as pressed down until the end of the next frame.</summary>
         public static void PressKey(KeyCode key) => Down.Add(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
-        public static bool GetKey(KeyCode key) => Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButtonDown(int button) => Down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => Down.Contains(KeyCode.Mouse0 + button);
         internal static void EndFrame() => Down.Clear();
     }
 }

@@ -71,7 +71,6 @@ namespace UnityEngine
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
 
@@ -83,7 +82,6 @@ namespace UnityEngine
             HasQuit = true;
         }
 
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
     }
 
     /// <summary>Keeps its values in PlayerPrefs.json under persistentDataPath: loaded lazily, written by Save.</summary>
@@ -104,15 +102,11 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => S.Ints.ContainsKey(key) || S.Floats.ContainsKey(key) || S.Strings.ContainsKey(key);
         public static void DeleteKey(string key) { S.Ints.Remove(key); S.Floats.Remove(key); S.Strings.Remove(key); }
-        public static void DeleteAll() { _store = new Store(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(S));
 
         public static int GetInt(string key, int defaultValue = 0) => S.Ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => S.Floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.Strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { DeleteKey(key); S.Ints[key] = value; }
-        public static void SetFloat(string key, float value) { DeleteKey(key); S.Floats[key] = value; }
-        public static void SetString(string key, string value) { DeleteKey(key); S.Strings[key] = value; }
     }
 
     public static class SystemInfo
@@ -126,17 +120,12 @@ namespace UnityEngine
                 return File.Exists(id) ? File.ReadAllText(id).Trim() : Environment.MachineName.GetHashCode().ToString("x8");
             }
         }
-        public static string deviceModel => "PC";
-        public static string deviceName => Environment.MachineName;
-        public static string operatingSystem => Environment.OSVersion.ToString();
-        public static int processorCount => Environment.ProcessorCount;
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi => 96f;
     }
 
     public static class Resources
@@ -164,11 +153,8 @@ namespace UnityEngine
         }
 
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new Fields() };
-        public static string ToJson(object obj, bool prettyPrint = false) =>
-            JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
         public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
-        public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, Settings);
     }
 
     /// <summary>Reads a local file path or file:// URL at once; other URLs end with an error.</summary>

@@ -9,9 +9,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public RenderTexture targetTexture;
-        public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public Color backgroundColor = Color.black;
         public float depth;
 
         /// <summary>The first active camera tagged MainCamera; one is made on first use if none exists.</summary>
@@ -28,7 +25,6 @@ namespace UnityEngine
 
         public void Render() { }
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
-        public Vector3 WorldToScreenPoint(Vector3 p) => p;
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
         public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
         public Vector3 WorldToViewportPoint(Vector3 p) => ScreenToViewportPoint(p);
@@ -70,7 +66,6 @@ namespace UnityEngine
             this.depth = depth;
             this.format = format;
         }
-        public bool IsCreated() => created;
         bool created;
         public bool Create() => created = true;
         public void Release() => created = false;
@@ -105,7 +100,6 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         public int sortingOrder;
         public Material material;
-        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public class SpriteRenderer : Renderer
@@ -124,13 +118,10 @@ namespace UnityEngine
         public void Clear() { }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
         public float scaleFactor = 1f;
-        public RenderMode renderMode;
-        public Camera worldCamera;
         public int sortingOrder;
         public string sortingLayerName = "Default";
     }
@@ -139,7 +130,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     /// <summary>Size and anchoring of a UI element; rect is the size placed around the pivot.</summary>
@@ -147,14 +137,6 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size;
-        }
-        public enum Axis { Horizontal, Vertical }
     }
 }

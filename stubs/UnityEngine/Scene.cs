@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null;
         public int buildIndex { get; internal set; }
     }
 

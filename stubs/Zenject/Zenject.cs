@@ -37,8 +37,6 @@ namespace Zenject
         internal readonly Binding B;
         internal ScopeBinder(Binding b) { B = b; }
         public ScopeBinder AsSingle() { B.Single = true; return this; }
-        public ScopeBinder AsCached() => AsSingle();
-        public ScopeBinder AsTransient() { B.Single = false; return this; }
     }
 
     public class FromBinder<T> : ScopeBinder
@@ -77,7 +75,6 @@ namespace Zenject
             return new ConcreteBinder<T>(b);
         }
 
-        public void BindInstance<T>(T instance) => Bind<T>().FromInstance(instance);
 
         public FactoryBinder<TValue> BindFactory<TValue, TFactory>() where TFactory : Factory<TValue>
         {
@@ -94,7 +91,6 @@ namespace Zenject
 
         public bool HasBinding<T>() => _bindings.ContainsKey(typeof(T));
         public T Resolve<T>() => (T)Resolve(typeof(T));
-        public T TryResolve<T>() where T : class => HasBinding<T>() ? Resolve<T>() : null;
 
         public object Resolve(Type type)
         {
@@ -148,7 +144,6 @@ namespace Zenject
             return c;
         }
 
-        public T InstantiateComponentOnNewGameObject<T>() where T : Component => InstantiateComponent<T>(new GameObject(typeof(T).Name));
 
         object[] Args(MethodBase m) => m.GetParameters().Select(p =>
             _bindings.ContainsKey(p.ParameterType) || !(p.HasDefaultValue || p.IsDefined(typeof(InjectOptionalAttribute)))
