@@ -26,7 +26,6 @@ namespace Facebook.Unity
 
     public interface IShareResult : IResult
     {
-        string PostId { get; }
     }
 
     internal class Result : ILoginResult, IShareResult

@@ -54,7 +54,6 @@ namespace Spine
     public class AnimationState
     {
         public float TimeScale { get; set; } = 1f;
-        public string Current { get; private set; }
     }
 }
 
@@ -83,9 +82,7 @@ namespace Spine.Unity
         Skeleton _skeleton;
         public SkeletonDataAsset SkeletonDataAsset { get; set; } = new SkeletonDataAsset();
         public Skeleton skeleton => _skeleton ??= new Skeleton(SkeletonDataAsset.GetSkeletonData(true));
-        public Skeleton Skeleton => skeleton;
         public AnimationState AnimationState { get; } = new AnimationState();
-        public float timeScale = 1f;
         public void Update(float deltaTime) { }
     }
 }

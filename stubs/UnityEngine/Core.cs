@@ -33,37 +33,6 @@ namespace UnityEngine
             HostLoop.Objects.Where(g => g.activeInHierarchy && !g._destroyed)
                 .SelectMany(g => g._components).OfType<T>().Where(c => !c._destroyed).ToArray();
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            if (original is GameObject go) return (T)(Object)Clone(go, parent);
-            if (original is Component c) return (T)(Object)Clone(c.gameObject, parent).GetComponent(c.GetType());
-            var copy = (T)original.MemberwiseClone();
-            copy.name = original.name + "(Clone)";
-            return copy;
-        }
-
-        static GameObject Clone(GameObject src, Transform parent)
-        {
-            var go = new GameObject(src.name + (parent == null ? "(Clone)" : ""));
-            go._active = false;
-            go.tag = src.tag;
-            go.layer = src.layer;
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.transform.localPosition = src.transform.localPosition;
-            go.transform.localScale = src.transform.localScale;
-            foreach (var c in src._components.Where(c => !(c is Transform)))
-            {
-                var copy = (Component)c.MemberwiseClone();
-                copy._go = go;
-                go._components.Add(copy);
-                if (copy is MonoBehaviour mb) { mb._awoken = false; mb._started = false; HostLoop.Behaviours.Add(mb); }
-            }
-            foreach (var child in src.transform._children.ToList())
-                Clone(child.gameObject, go.transform).name = child.gameObject.name;
-            go.SetActive(src.activeSelf);
-            return go;
-        }
     }
 
     public class GameObject : Object
@@ -71,7 +40,6 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         internal bool _active = true, _keep;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
@@ -85,10 +53,8 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)_components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => _active;
         public bool activeInHierarchy => _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -122,8 +88,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => _components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type t) => _components.FirstOrDefault(t.IsInstanceOfType);
-        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g._components.OfType<T>()).ToArray();
@@ -154,8 +118,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            HostLoop.Objects.Where(g => !g._destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     public class Component : Object
@@ -164,11 +126,8 @@ namespace UnityEngine
         public GameObject gameObject => _go;
         public Transform transform => _go.transform;
         public override string name { get => _go.name; set => _go.name = value; }
-        public string tag { get => _go.tag; set => _go.tag = value; }
         public bool CompareTag(string t) => _go.tag == t;
         public T GetComponent<T>() => _go.GetComponent<T>();
-        public Component GetComponent(Type t) => _go.GetComponent(t);
-        public T[] GetComponents<T>() => _go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
@@ -181,7 +140,6 @@ namespace UnityEngine
         internal readonly List<Transform> _children = new List<Transform>();
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion localRotation = Quaternion.identity;
 
         internal virtual void CopyFrom(Transform o)
         {
@@ -189,7 +147,7 @@ namespace UnityEngine
             if (_parent != null) _parent._children[_parent._children.IndexOf(o)] = this;
             _children.AddRange(o._children);
             foreach (var c in _children) c._parent = this;
-            localPosition = o.localPosition; localScale = o.localScale; localRotation = o.localRotation;
+            localPosition = o.localPosition; localScale = o.localScale;
         }
 
         public Transform parent { get => _parent; set => SetParent(value); }
@@ -202,7 +160,6 @@ namespace UnityEngine
             get => _parent == null ? localPosition : _parent.position + localPosition;
             set => localPosition = _parent == null ? value : value - _parent.position;
         }
-        public Vector3 eulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -257,27 +214,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => HostLoop.Start(this, routine);
         public void StopCoroutine(Coroutine c) => c?.Stop();
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in HostLoop.Routines.Where(c => c._routine == routine).ToList()) c.Stop(); }
         public void StopAllCoroutines() { foreach (var c in HostLoop.Routines.Where(c => c._owner == this).ToList()) c.Stop(); }
-
-        public void Invoke(string method, float time) => InvokeRepeating(method, time, -1f);
-        public void InvokeRepeating(string method, float time, float repeatRate)
-        {
-            var c = StartCoroutine(Invoker(method, time, repeatRate));
-            if (c != null) c._invoke = method;
-        }
-        public void CancelInvoke() { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke != null).ToList()) c.Stop(); }
-        public void CancelInvoke(string method) { foreach (var c in HostLoop.Routines.Where(c => c._owner == this && c._invoke == method).ToList()) c.Stop(); }
-
-        IEnumerator Invoker(string method, float time, float repeat)
-        {
-            yield return new WaitForSeconds(time);
-            do
-            {
-                HostLoop.Call(this, method);
-                if (repeat >= 0) yield return new WaitForSeconds(repeat);
-            } while (repeat >= 0);
-        }
 
     }
 }

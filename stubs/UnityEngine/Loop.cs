@@ -182,7 +182,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour _owner;
         internal readonly IEnumerator _routine;
-        internal string _invoke;
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         object _wait;
         double _until;
@@ -203,7 +202,6 @@ namespace UnityEngine
             switch (_wait)
             {
                 case WaitForSeconds _: return Time.timeAsDouble + 1e-6 >= _until;
-                case WaitForSecondsRealtime _: return Time.unscaledTimeAsDouble + 1e-6 >= _until;
                 case CustomYieldInstruction y: return !y.keepWaiting;
                 case Coroutine c: return c._done;
                 case AsyncOperation op: return op.isDone;
@@ -230,7 +228,6 @@ namespace UnityEngine
                 _wait = top.Current;
                 if (_wait is IEnumerator e2 && !(_wait is CustomYieldInstruction)) { _stack.Push(e2); continue; }
                 if (_wait is WaitForSeconds w) _until = Time.timeAsDouble + w._seconds;
-                if (_wait is WaitForSecondsRealtime r) _until = Time.unscaledTimeAsDouble + r._seconds;
                 if (Ready() && _wait is Coroutine) continue;
                 return;
             }
@@ -241,12 +238,6 @@ namespace UnityEngine
     {
         internal readonly float _seconds;
         public WaitForSeconds(float seconds) { _seconds = seconds; }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float _seconds;
-        public WaitForSecondsRealtime(float seconds) { _seconds = seconds; }
     }
 
 
@@ -265,13 +256,6 @@ namespace UnityEngine
         public override bool keepWaiting => !_predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
-    }
-
     /// <summary>Completes over the next frames (FramesToFinish), then runs its work once.</summary>
     public class AsyncOperation : YieldInstruction
     {
@@ -279,9 +263,6 @@ namespace UnityEngine
         internal int _frames;
         public bool isDone { get; private set; }
         public float progress { get; private set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
 
         internal AsyncOperation(Action work, int frames)
         {
@@ -294,7 +275,7 @@ namespace UnityEngine
         internal void Step()
         {
             progress = Math.Min(0.9f, progress + 0.9f / _frames);
-            if (progress >= 0.9f && allowSceneActivation) Finish();
+            if (progress >= 0.9f) Finish();
         }
 
         void Finish()
@@ -303,45 +284,34 @@ namespace UnityEngine
             _work?.Invoke();
             progress = 1f;
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 
     public static class Time
     {
-        static double _time, _unscaled;
+        static double _time;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float time => (float)_time;
         public static double timeAsDouble => _time;
-        public static double unscaledTimeAsDouble => _unscaled;
-        internal static double LevelLoadTime;
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            deltaTime = dt * timeScale;
-            _unscaled += dt;
-            _time += deltaTime;
+            deltaTime = dt;
+            _time += dt;
         }
 
         internal static void Clear()
         {
-            _time = _unscaled = LevelLoadTime = 0;
-            deltaTime = unscaledDeltaTime = 0;
+            _time = 0;
+            deltaTime = 0;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Mouse0 = 323, Mouse1, Mouse2
+        Escape = 27
     }
 
     public static class Input

@@ -26,19 +26,15 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+    public enum RuntimePlatform { Android, LinuxPlayer }
 
     public static class Application
     {
@@ -71,7 +67,6 @@ namespace UnityEngine
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
 
         /// <summary>Host hook: true once the game has called Quit.</summary>
@@ -105,7 +100,6 @@ namespace UnityEngine
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(S));
 
         public static int GetInt(string key, int defaultValue = 0) => S.Ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => S.Strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { DeleteKey(key); S.Ints[key] = value; }
     }
 
@@ -154,7 +148,6 @@ namespace UnityEngine
 
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new Fields() };
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
     }
 
     /// <summary>Reads a local file path or file:// URL at once; other URLs end with an error.</summary>
@@ -175,10 +168,8 @@ namespace UnityEngine
 
         public string url { get; }
         public byte[] bytes { get; } = new byte[0];
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public string error { get; }
         public bool isDone => true;
-        public float progress => 1f;
         public override bool keepWaiting => false;
         public void Dispose() { }
     }
@@ -189,11 +180,8 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) => throw NoVm(className);
         internal static Exception NoVm(string cls) =>
             new PlatformNotSupportedException($"Java class '{cls}' is not available: there is no Java VM outside Android.");
-        public T Get<T>(string field) => throw NoVm(field);
         public T GetStatic<T>(string field) => throw NoVm(field);
-        public void Call(string method, params object[] args) => throw NoVm(method);
         public T Call<T>(string method, params object[] args) => throw NoVm(method);
-        public void CallStatic(string method, params object[] args) => throw NoVm(method);
         public T CallStatic<T>(string method, params object[] args) => throw NoVm(method);
         public void Dispose() { }
     }

@@ -9,7 +9,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public RenderTexture targetTexture;
-        public float depth;
 
         /// <summary>The first active camera tagged MainCamera; one is made on first use if none exists.</summary>
         public static Camera main
@@ -79,10 +78,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public Texture mainTexture;
-        public Color color = Color.white;
         public Material(Shader shader) { this.shader = shader; name = shader?.name; }
-        public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
     }
 
     public class Sprite : Object
@@ -96,16 +92,11 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public string sortingLayerName = "Default";
-        public int sortingOrder;
-        public Material material;
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class ParticleSystemRenderer : Renderer { }
@@ -114,22 +105,12 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Clear() { }
     }
 
 
     public class Canvas : Behaviour
     {
         public float scaleFactor = 1f;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-    }
-
-    public class CanvasGroup : Component
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
     }
 
     /// <summary>Size and anchoring of a UI element; rect is the size placed around the pivot.</summary>

@@ -60,7 +60,6 @@ namespace UnityEngine.SceneManagement
             foreach (var go in HostLoop.Objects.Where(g => g.transform.parent == null && !g._keep).ToList())
                 HostLoop.DestroyNow(go);
             _active = new Scene { name = Scenes[i].name, buildIndex = i };
-            Time.LevelLoadTime = Time.timeAsDouble;
             Scenes[i].build();
             sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
         }

@@ -50,7 +50,6 @@ namespace Zenject
     public class ConcreteBinder<T> : FromBinder<T>
     {
         internal ConcreteBinder(Binding b) : base(b) { }
-        public FromBinder<TImpl> To<TImpl>() where TImpl : T { B.Concrete = typeof(TImpl); return new FromBinder<TImpl>(B); }
     }
 
     public class FactoryBinder<TValue>
@@ -89,7 +88,6 @@ namespace Zenject
             return fb;
         }
 
-        public bool HasBinding<T>() => _bindings.ContainsKey(typeof(T));
         public T Resolve<T>() => (T)Resolve(typeof(T));
 
         public object Resolve(Type type)
