@@ -34,6 +34,9 @@ public static class Program
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         var server = new StandInGameServer(port, Path.Combine(dataPath, "server.json"));
+        // The content the server offers for download: a strings file.
+        server.DLCFiles["strings_en.json"] = Newtonsoft.Json.Linq.JObject.Parse("{\"FIRST_TIME_TITLE\":\"Welcome to your cat cafe!\"}");
+        server.DLCStringsFile = "strings_en.json";
         server.Start();
 
         var container = new DiContainer();
@@ -70,6 +73,7 @@ public static class Program
              ", user data holds " + cache.Deserialise(UPlatform.Constants.CacheFileNames["USER_DATA"]).Length + " characters");
         HostLoop.RunSeconds(5f);
 
+        Step("Downloaded string FIRST_TIME_TITLE: " + container.Resolve<CatCafe.Managers.LocalizationManager>().GetString("FIRST_TIME_TITLE"));
         Step("Pause and resume");
         HostLoop.SendApplicationPause(true);
         HostLoop.RunSeconds(1f);

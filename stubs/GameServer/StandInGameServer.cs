@@ -1,7 +1,7 @@
 /*
  * Stand-in for the game's platform server (not rebuilt here): an HttpListener on localhost that
  * keeps accounts, device registrations, saved games, HC balances and mail in memory and answers
- * from them. Given a state file, it loads it at Start and writes it after each change. It takes no
+ * from them, and serves the downloadable content files it is given (a manifest lists them). Given a state file, it loads it at Start and writes it after each change. It takes no
  * payment: a purchase confirmation is answered with error 41 (receipt not paid).
  */
 using System;
@@ -48,6 +48,10 @@ namespace GameServerStandIn
         public bool Maintenance;
         public int MinVersion;
         public int RecommendedVersion;
+        /// <summary>Downloadable content by file name (host hook); the manifest lists each file.</summary>
+        public readonly Dictionary<string, JToken> DLCFiles = new Dictionary<string, JToken>();
+        /// <summary>The one of DLCFiles that holds strings, if any.</summary>
+        public string DLCStringsFile;
 
         public string Url { get; }
 
@@ -150,6 +154,10 @@ namespace GameServerStandIn
                 var account = _state.accounts.Values.FirstOrDefault(a => a.facebook_token == token) ?? NewAccount((string)body["device_id"], token);
                 return LoggedIn(account);
             }
+            if (method == "GET" && path == "dlc/manifest")
+                return (200, new { Bundles = DLCFiles.Keys.Where(k => k != DLCStringsFile), StringsFile = DLCStringsFile });
+            if (method == "GET" && parts.Length == 3 && parts[0] == "dlc" && parts[1] == "files")
+                return DLCFiles.TryGetValue(Uri.UnescapeDataString(parts[2]), out var file) ? (200, (object)file) : Error(404, 20);
             if (method == "GET" && parts.Length == 3 && parts[0] == "devices" && parts[2] == "accounts")
             {
                 _state.devices.TryGetValue(Uri.UnescapeDataString(parts[1]), out var ids);

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using CatCafe.Events;
 using CatCafe.Managers;
 using Facebook.Unity;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -53,6 +55,26 @@ namespace CatCafe.Tests
                 game.Load.StartDLCDownload();
                 Assert.True(game.RunUntilStarted());
                 Assert.Contains("dlc", events);
+            }
+        }
+
+        [Fact]
+        public void DLCStringsAreDownloadedOnceAndOutlastTheMainScenesDataLoad()
+        {
+            using (var game = new TestGame())
+            {
+                game.Server.DLCFiles["strings.json"] = JObject.Parse("{\"CAT_TABBY_NAME\":\"Tabby Cat\"}");
+                game.Server.DLCFiles["cats.bundle"] = "bundle";
+                game.Server.DLCStringsFile = "strings.json";
+                game.Start();
+                Assert.Equal("Tabby Cat", game.Get<DataManager>().Strings["CAT_TABBY_NAME"]);
+                Assert.True(File.Exists(Path.Combine(game.DataPath, "cats.bundle")));
+
+                game.Server.DLCFiles["strings.json"] = JObject.Parse("{\"CAT_TABBY_NAME\":\"Changed\"}");
+                bool done = false;
+                game.Get<DLCManager>().RetrieveManifestAndRequiredDLC(false, () => done = true);
+                Assert.True(HostLoop.RunUntil(() => done, 5f));
+                Assert.Contains("Tabby Cat", File.ReadAllText(Path.Combine(game.DataPath, "strings.json")));
             }
         }
 

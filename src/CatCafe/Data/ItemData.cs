@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CatCafe.Enums;
 
 namespace CatCafe.Data
 {
@@ -33,14 +32,10 @@ namespace CatCafe.Data
 
     public class GoalData : ItemData
     {
-        public string Description;
-        public long Reward;
     }
 
     public class ShopItemData : ItemData
     {
-        public Currency Currency;
-        public long Price;
     }
 
     public class MiscConfigData : ItemData

@@ -17,6 +17,8 @@ namespace CatCafe.Managers
         private const string DATA_FILE = "GameData.json";
 
         private GameDataBlob _blob;
+        /// <summary>Strings from downloaded content; they stay over the data file's when it is read again.</summary>
+        private readonly Dictionary<string, string> _dlcStrings = new Dictionary<string, string>();
         private DLCManager _dlcManager;
 
         public ItemDB<CatItemData> CatsDB { get; private set; }
@@ -45,6 +47,11 @@ namespace CatCafe.Managers
             GoalsDB = new ItemDB<GoalData> { Items = _blob.Goals };
             ShopItemsDB = new ItemDB<ShopItemData> { Items = _blob.ShopItems };
             MiscConfigDB = new ItemDB<MiscConfigData> { Items = _blob.MiscConfig };
+
+            foreach (var entry in _dlcStrings)
+            {
+                Strings[entry.Key] = entry.Value;
+            }
         }
 
         public void LoadDLCStringsIfExistsInManifest()
@@ -66,6 +73,7 @@ namespace CatCafe.Managers
 
             foreach (var entry in JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)))
             {
+                _dlcStrings[entry.Key] = entry.Value;
                 Strings[entry.Key] = entry.Value;
             }
         }
