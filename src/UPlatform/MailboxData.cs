@@ -96,8 +96,8 @@ namespace UPlatform
                                             giftId = (string)jsonItem["data"][thisKey]["giftID"],
                                             messageText = (string)jsonItem["data"][thisKey]["messageText"]
                                         };
+                                        couponMap.Add(thisKey, coupon);
                                     }
-                                    couponMap.Add(thisKey, coupon);
                                 }
                                 mailItem = new MailItem
                                 {

@@ -43,13 +43,24 @@ namespace UPlatform
             if (IsSuccessStatusCode)
             {
                 var responseString = responseMessage.Data;
-                JsonConvert.PopulateObject(responseString, this);
-                var serialiser = new ReturnedDataSerialiser(true);
-                serialiser.Serialise(responseString, cacheFileName);
+                try
+                {
+                    JsonConvert.PopulateObject(responseString ?? "", this);
+                    var serialiser = new ReturnedDataSerialiser(true);
+                    serialiser.Serialise(responseString, cacheFileName);
 
-                //We want to store game data as string so that developers can override GameUserData
-                //onto IOGameData, and store whatever they want, while preserving old stored data.
-                userGameBucketsJson = JsonConvert.SerializeObject(userGameBuckets);
+                    //We want to store game data as string so that developers can override GameUserData
+                    //onto IOGameData, and store whatever they want, while preserving old stored data.
+                    userGameBucketsJson = JsonConvert.SerializeObject(userGameBuckets);
+                }
+                catch (JsonReaderException)
+                {
+                    errors.Add(40);
+                }
+                catch (JsonSerializationException)
+                {
+                    errors.Add(40);
+                }
             }
             //Return this object to app
             userDelegate(this);
@@ -69,6 +80,8 @@ namespace UPlatform
                 {
                     var responseString = Encoding.UTF8.GetString(responseMessage.Data);
                     JsonConvert.PopulateObject(responseString, this);
+                    var serialiser = new ReturnedDataSerialiser(true);
+                    serialiser.Serialise(responseString, cacheFileName);
 
                     //We want to store game data as string so that developers can override GameUserData
                     //onto IOGameData, and store whatever they want, while preserving old stored data.
@@ -82,6 +95,10 @@ namespace UPlatform
                 {
                     errors.Add(40);
                 }
+            }
+            else if (IsSuccessStatusCode)
+            {
+                errors.Add(40);
             }
             userDelegate(this);
         }

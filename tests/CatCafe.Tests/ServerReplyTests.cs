@@ -87,6 +87,26 @@ namespace CatCafe.Tests
             Assert.Equal(4, recovered.users.Single(u => u.user_id == account.user_id).publicData.Level);
             var none = Call<RecoveredUserData<CatCafePublicData>>(done => Server.GetAccountsForDevice("device-2", d => done(d)));
             Assert.Empty(none.users);
+
+            // A success whose body is not the reply (a proxy's page, an empty body) is an error and
+            // leaves the cached reply alone.
+            _game.Server.Stop();
+            foreach (string body in new[] { "<html>Sign in to the network</html>", "" })
+            {
+                var listener = new HttpListener();
+                listener.Prefixes.Add(_game.Server.Url);
+                listener.Start();
+                listener.GetContextAsync().ContinueWith(t =>
+                {
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                    t.Result.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    t.Result.Response.Close();
+                });
+                var broken = Call<UserData<WorldInstance, CatCafePublicData>>(done => Server.GetUserData(d => done(d)));
+                listener.Close();
+                Assert.True(broken.HasErrors());
+                Assert.Contains("321", Cached("USER_DATA"));
+            }
         }
 
         [Fact]
@@ -129,7 +149,7 @@ namespace CatCafe.Tests
             Assert.Equal(30, ((SupportMailBody)mailbox.mailItems[1].data).amount);
             var coupons = ((CouponMailBody)mailbox.mailItems[2].data).coupons;
             Assert.Equal("g2", coupons["c1"].giftId);
-            Assert.True(coupons.ContainsKey("mailType"));
+            Assert.Equal(new[] { "c1" }, coupons.Keys);
 
             var deleted = Call<JsonData>(done => Server.DeleteMail(mailbox.mailItems[0].id, d => done(d)));
             Assert.True(deleted.IsSuccessStatusCode);
