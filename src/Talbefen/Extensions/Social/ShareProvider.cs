@@ -107,20 +107,27 @@ namespace Talbefen.Extensions.Social
                 // Reads the source through WWW, which can load streaming assets packed inside the
                 // Android APK; the loop blocks the calling thread in 500 ms steps until the read
                 // finishes.
-                WWW reader = new WWW(sourceFile);
-
-                while (!reader.isDone)
+                using (WWW reader = new WWW(sourceFile))
                 {
-                    Thread.Sleep(500);
+                    while (!reader.isDone)
+                    {
+                        Thread.Sleep(500);
+                    }
+
+                    if (string.IsNullOrEmpty(reader.error) == false)
+                    {
+                        Debug.LogFormat("Failed to copy file from {0} ==> {1}\n{2}", sourceFile, destFile, reader.error);
+                        return false;
+                    }
+
+                    // FileMode.Create overwrites any earlier copy at the destination.
+                    using (FileStream writer = new FileStream(destFile, FileMode.Create))
+                    {
+                        writer.Write(reader.bytes, 0, reader.bytes.Length);
+                    }
+                    Debug.LogFormat("Success copying file from {0} ==> {1}", sourceFile, destFile);
+                    return true;
                 }
-
-                // FileMode.Create overwrites any earlier copy at the destination.
-                FileStream writer = new FileStream(destFile, FileMode.Create);
-
-                writer.Write(reader.bytes, 0, reader.bytes.Length);
-                writer.Close();
-                Debug.LogFormat("Success copying file from {0} ==> {1}", sourceFile, destFile);
-                return true;
             }
             catch (Exception exception)
             {

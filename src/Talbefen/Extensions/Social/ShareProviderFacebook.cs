@@ -88,7 +88,7 @@ namespace Talbefen.Extensions.Social
 
                             // Example message: logged in but cancelled gives "Failed to get
                             // publish permission (Logged in)/Cancelled flag".
-                            _resultCallback(ShareResult.Cancelled, string.Format("Failed to get publish permission {0}/{1}", FB.IsLoggedIn ? "(Logged in)" : "Facebook not logged in", result.Cancelled ? "Cancelled flag" : "(not cancelled)"));
+                            TriggerResultCallback(ShareResult.Cancelled, string.Format("Failed to get publish permission {0}/{1}", FB.IsLoggedIn ? "(Logged in)" : "Facebook not logged in", result.Cancelled ? "Cancelled flag" : "(not cancelled)"));
                         });
 
 
@@ -98,7 +98,7 @@ namespace Talbefen.Extensions.Social
                     {
                         // Not being logged in is reported through the callback, and the method
                         // still ends with the false return at the bottom.
-                        _resultCallback(ShareResult.LogInError, "Not logged in to Facebook");
+                        TriggerResultCallback(ShareResult.LogInError, "Not logged in to Facebook");
                     }
                 }
                 catch (Exception exception)

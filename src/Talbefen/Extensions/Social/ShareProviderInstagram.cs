@@ -45,9 +45,9 @@ namespace Talbefen.Extensions.Social
         }
 
         /// <summary>
-        /// For an existing file this returns true once the native post is requested, whatever the
-        /// native call returns; a missing file returns false with no callback. fileDisplayName and
-        /// hashTag are not passed on.
+        /// For an existing file this registers the native callback and returns what the native post
+        /// returns; a missing file returns false with no callback. fileDisplayName and hashTag are not
+        /// passed on.
         /// </summary>
         public bool ShareLocalImage(string filePath, string fileDisplayName, string message, string hashTag, Action<ShareResult, string> resultCallback)
         {
@@ -55,8 +55,8 @@ namespace Talbefen.Extensions.Social
 
             if (File.Exists(filePath))
             {
-                TalbefenInstagramPostImage(message, filePath);
-                return true;
+                EnsureShareObject();
+                return TalbefenInstagramPostImage(message, filePath);
             }
 
             return false;
@@ -89,16 +89,17 @@ namespace Talbefen.Extensions.Social
             }
 
             _feedbackObject.Initialise(this);
-            // Each call adds another subscription, so repeated calls on the same instance would
-            // forward one native result several times.
+            // One subscription per instance; results reach only the instance that last shared.
+            _feedbackObject.OnResultReceived -= HandleOnResultReceived;
             _feedbackObject.OnResultReceived += HandleOnResultReceived;
-            TalbefenInstagramSetUnityCallback(_feedbackObject.name, "OnResultCallback");
+            TalbefenInstagramSetUnityCallback("OnResultCallback", _feedbackObject.name);
         }
 
         void HandleOnResultReceived(ShareProviderInstagram originalObject, string ActionName, ShareResult result, string reason, string data)
         {
             // Only the result and reason are forwarded; the action name and data are dropped.
-            TriggerResultCallback(result, reason);
+            if (originalObject == this)
+                TriggerResultCallback(result, reason);
         }
     }
 }
