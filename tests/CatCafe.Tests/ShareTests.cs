@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using CatCafe.Enums;
 using CatCafe.Managers;
 using Facebook.Unity;
@@ -43,13 +42,11 @@ namespace CatCafe.Tests
                 Assert.False(incentive.IsSharingIncentiveActive());
 
                 incentive.ForceIncentivisedShareRewardActive();
-                Thread.Sleep(2);
                 Assert.True(incentive.IsSharingIncentiveActive());
                 incentive.EndShapshotShareIncentive();
                 Assert.False(incentive.IsSharingIncentiveActive());
 
                 incentive.ToggleIncentivisedShareRewardActive();
-                Thread.Sleep(2);
                 Assert.True(incentive.IsSharingIncentiveActive());
                 incentive.ToggleIncentivisedShareRewardActive();
                 Assert.False(incentive.IsSharingIncentiveActive());

@@ -603,9 +603,11 @@ namespace CatCafe.Managers
             // editor.
             if (Application.platform == RuntimePlatform.Android)
             {
-                AndroidJavaClass activityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
-                activity.Call<bool>("moveTaskToBack", true);
+                using (AndroidJavaClass activityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                {
+                    activity.Call<bool>("moveTaskToBack", true);
+                }
             }
             else
             {

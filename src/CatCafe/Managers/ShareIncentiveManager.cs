@@ -27,9 +27,8 @@ namespace CatCafe.Managers
 
         public bool IsSharingIncentiveActive()
         {
-            // The comparison is strict, so with last 100 and interval 50 the incentive becomes
-            // active only once the time passes 150.
-            return _worldManager.GetLastSnapshotIncentivisedShareTime() + _dataManager.MiscConfigDB.Items[0].IncentivisedShareInterval < _timeManager.GetTime();
+            // With last 100 and interval 50 the incentive becomes active once the time reaches 150.
+            return _worldManager.GetLastSnapshotIncentivisedShareTime() + _dataManager.MiscConfigDB.Items[0].IncentivisedShareInterval <= _timeManager.GetTime();
         }
 
         public int GetIncentivisedShareReward()
@@ -44,8 +43,7 @@ namespace CatCafe.Managers
 
         public void ForceIncentivisedShareRewardActive()
         {
-            // This makes last plus interval equal to now, so the strict check turns true only
-            // after GetTime advances.
+            // This makes last plus interval equal to now, so the check turns true at once.
             _worldManager.SetLastSnapshotIncentivisedShareTime(_timeManager.GetTime()-_dataManager.MiscConfigDB.Items[0].IncentivisedShareInterval);
         }
 
