@@ -382,10 +382,7 @@ namespace CatCafe.Managers
                 _furnitureManager.GiveNewGameFurniture();
 
                 // Initialize inventory with upgrades the player gets with their new cat.
-                var upgrades = _dataManager.CatUpgradeItemDB.Items;
-                // The as cast yields null when Items is not a List of CatUpgradeItemData, and that
-                // null is what InitializeInventory then receives.
-                _worldManager.InitializeInventory(upgrades as System.Collections.Generic.List<CatUpgradeItemData>);
+                _worldManager.InitializeInventory(_dataManager.CatUpgradeItemDB.Items);
 
                 // New saves start the free-delivery tracker from TimeManager's current time.
                 _worldManager.WorldInstance.FreeDeliveryTrackerInstance.LastDeliveryArrivedTime = _timeManager.GetTime();

@@ -86,7 +86,7 @@ namespace CatCafe.UI.Delivery
         private TimeSpan _timeTaken;
 
         private WorldManager _worldManager;
-        private DataManager _dataManger;
+        private DataManager _dataManager;
         private PartLookupManager _partLookupManager;
         private AudioManager _audioManager;
         private MenuBarPanel _menuPanel;
@@ -134,7 +134,7 @@ namespace CatCafe.UI.Delivery
         private void Initialise(WorldManager worldManager, DataManager dataManager, PartLookupManager partLookupManager, InventoryManager inventoryManager, AudioManager audioManager, MenuBarPanel menuPanel, LocalizationManager localizationManager, CollectibleManager collectibleManager, CustomerManager customerManager, WorldBounds worldBounds, ResourceManager resourceManager, SnapshotModeUIController snapshotModeManager)
         {
             this._worldManager = worldManager;
-            this._dataManger = dataManager;
+            this._dataManager = dataManager;
             this._partLookupManager = partLookupManager;
             this._audioManager = audioManager;
             this._menuPanel = menuPanel;
@@ -232,13 +232,13 @@ namespace CatCafe.UI.Delivery
         {
             // One colour from ColourReference is given to all five texts through the chained
             // assignment below.
-            Color purpleColor = ColourReference.GetColour(ColourEnum.BrownColourText);
+            Color brownColor = ColourReference.GetColour(ColourEnum.BrownColourText);
 
             this._rewardText.color = 
             this._cuddleTimeText.color = 
             this._thankYouText.color = 
             this._timerText.color = 
-            this._polaroidFooterText.color = purpleColor;
+            this._polaroidFooterText.color = brownColor;
         }
 
         /// <summary>
@@ -390,16 +390,16 @@ namespace CatCafe.UI.Delivery
         /// </summary>
         public void SetRenderTexturesOnCameras()
         {
-            int _size = 256;
+            int size = 256;
             this._catAndCustomerCam.gameObject.SetActive(true);
             
-            this.catRT = new RenderTexture(_size, _size, 16, RenderTextureFormat.ARGB32);
+            this.catRT = new RenderTexture(size, size, 16, RenderTextureFormat.ARGB32);
             this.catRT.Create();
             this._catAndCustomerCam.targetTexture = this.catRT;
             this._catAndCustomerCam.Render();
             RenderTexture.active = catRT;
-            Texture2D catTexture = new Texture2D(_size, _size, TextureFormat.ARGB32, false);
-            catTexture.ReadPixels(new Rect(0, 0, _size, _size), 0, 0);
+            Texture2D catTexture = new Texture2D(size, size, TextureFormat.ARGB32, false);
+            catTexture.ReadPixels(new Rect(0, 0, size, size), 0, 0);
             catTexture.Apply();
             RenderTexture.active = null;
             this._catAndCustomerCam.targetTexture = null;
@@ -444,7 +444,7 @@ namespace CatCafe.UI.Delivery
             // Low Gfx mode - i.e. load a single static image of the cat and display that.
             this._catAndCustomerRoot.gameObject.SetActive(false);
 
-            CatItemData catData = this._dataManger.CatsDB.GetByID(this._catInstance.ItemID);
+            CatItemData catData = this._dataManager.CatsDB.GetByID(this._catInstance.ItemID);
             this._staticImage.gameObject.SetActive(true);
             this._resourceManager.GetCatPortraitIntoImage(catData.ResourceTag, this._staticImage);
             this._staticPortraitLoaded = true;
@@ -466,7 +466,7 @@ namespace CatCafe.UI.Delivery
         private IEnumerator SetSkins(bool instant)
         {
             yield return StartCoroutine(this.SetCustomerSkin(instant));
-            CatItemData catData = this._dataManger.CatsDB.GetByID(this._catInstance.ItemID);
+            CatItemData catData = this._dataManager.CatsDB.GetByID(this._catInstance.ItemID);
             this._catAnimation.skeleton.SetSkin(catData.ResourceTag);
 
             this._customerAnimation.skeleton.SetSlotsToSetupPose();
@@ -643,13 +643,13 @@ namespace CatCafe.UI.Delivery
         /// viewport units (0 to 1). Half the background size and the menu bar height are scaled by
         /// the canvas scale factor and converted to viewport fractions. A note that crosses the
         /// left, right or top edge, or dips below the menu bar, is moved just inside. For example,
-        /// with a half-width of 0.2 and the note at x = 0.1, XMin is -0.1, so x becomes 0.2.
+        /// with a half-width of 0.2 and the note at x = 0.1, xMin is -0.1, so x becomes 0.2.
         /// </summary>
         private void RepositionPanel()
         {
             gameObject.transform.SetAsLastSibling();
 
-            Vector2 screenPosition = (Vector2)transform.position;
+            Vector2 screenPosition = transform.position;
             Camera cam = UnityEngine.Camera.main;
             // Requires an object at StatusViewCanvas/ResizableCanvas that carries a Canvas
             // component.
@@ -669,21 +669,21 @@ namespace CatCafe.UI.Delivery
 
             Vector2 noteViewportPos = cam.WorldToViewportPoint(screenPosition);
 
-            float XMin = noteViewportPos.x - panelScreenSize.x;
+            float xMin = noteViewportPos.x - panelScreenSize.x;
             float xMax = noteViewportPos.x + panelScreenSize.x;
-            float YMin = noteViewportPos.y - panelScreenSize.y;
+            float yMin = noteViewportPos.y - panelScreenSize.y;
             float yMax = noteViewportPos.y + panelScreenSize.y;
 
             float newXPosition = noteViewportPos.x;
             float newYPosition = noteViewportPos.y;
 
-            if (XMin < 0)
+            if (xMin < 0)
                 newXPosition = panelScreenSize.x;
 
             if (xMax > 1)
                 newXPosition = 1 - panelScreenSize.x;
 
-            if (YMin < menuBarScreenHeight.y)
+            if (yMin < menuBarScreenHeight.y)
                 newYPosition = menuBarScreenHeight.y + panelScreenSize.y;
 
             if (yMax > 1)
@@ -712,7 +712,7 @@ namespace CatCafe.UI.Delivery
         {
             float animationDuration = 0.45f;
 
-            var ImagesToFade = new List<Image>();
+            var imagesToFade = new List<Image>();
             
             var polaroidImages = this._polaroid.GetComponentsInChildren<Image>();
 
@@ -725,7 +725,7 @@ namespace CatCafe.UI.Delivery
                     // If it's a custom skin, fade this in later too
                     if (!this._staticPortraitLoaded)
                     {
-                        ImagesToFade.Add(image);
+                        imagesToFade.Add(image);
                     }
                     else
                     {
@@ -738,12 +738,12 @@ namespace CatCafe.UI.Delivery
                 // unchanged.
                 if(image.name == "StaticImage" && this._staticPortraitLoaded)
                 {
-                    ImagesToFade.Add(image);
+                    imagesToFade.Add(image);
                 }
 
                 if(image.name == "PolaroidBacking" || image.name == "PolaroidInner")
                 {
-                    ImagesToFade.Add(image);
+                    imagesToFade.Add(image);
                 }
             }
 
@@ -751,7 +751,7 @@ namespace CatCafe.UI.Delivery
 
             var mySequence = DOTween.Sequence();
 
-            foreach (var image in ImagesToFade)
+            foreach (var image in imagesToFade)
             {
                 var newColor = image.color;
                 newColor.a = 0f;
@@ -767,7 +767,7 @@ namespace CatCafe.UI.Delivery
 
             yield return new WaitForSeconds(animationDuration);
 
-            foreach (var image in ImagesToFade)
+            foreach (var image in imagesToFade)
             {
                 image.DOFade(1,animationDuration);
             }

@@ -42,9 +42,9 @@ namespace CatCafe.UI.Delivery
 			_dragging = true;
 			// Positive when the pointer has moved down, e.g. press at y 300 and pointer now at 250
 			// gives 50.
-			var angle = _startPosition.y -eventData.position.y;
+			var dragDistance = _startPosition.y -eventData.position.y;
 
-			_deliveryRewardContainer.HandleDrag (angle);
+			_deliveryRewardContainer.HandleDrag (dragDistance);
 		}
 
 		public void OnPointerUp (PointerEventData eventData)
