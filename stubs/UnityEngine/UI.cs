@@ -53,8 +53,3 @@ namespace UnityEngine.UI
         public virtual string text { get; set; } = "";
     }
 }
-
-namespace UnityEngine.Networking
-{
-    internal static class NamespaceMarker { }
-}

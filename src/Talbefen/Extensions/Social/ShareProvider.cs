@@ -71,13 +71,13 @@ namespace Talbefen.Extensions.Social
                 // Calls the same static getMessage method twice, once through an AndroidJavaObject
                 // instance and once through AndroidJavaClass, and logs each result; any exception
                 // from the Java side is caught and logged.
-                AndroidJavaObject obj = new AndroidJavaObject("com.talbefenplay.unityextensions.FacebookImageSharer");
-                string result2 = obj.CallStatic<string>("getMessage");
-                Debug.LogFormat("Result from Android AAR:{0}", result2);
+                AndroidJavaObject sharerObject = new AndroidJavaObject("com.talbefenplay.unityextensions.FacebookImageSharer");
+                string objectResult = sharerObject.CallStatic<string>("getMessage");
+                Debug.LogFormat("Result from Android AAR:{0}", objectResult);
 
-                AndroidJavaClass myClass = new AndroidJavaClass("com.talbefenplay.unityextensions.FacebookImageSharer");
-                string result = myClass.CallStatic<string>("getMessage");
-                Debug.LogFormat("Result from Android AAR:{0}", result);
+                AndroidJavaClass sharerClass = new AndroidJavaClass("com.talbefenplay.unityextensions.FacebookImageSharer");
+                string classResult = sharerClass.CallStatic<string>("getMessage");
+                Debug.LogFormat("Result from Android AAR:{0}", classResult);
             }
             catch (Exception exception)
             {

@@ -11,7 +11,6 @@ using System.IO;
 using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
-using UnityEngine.Networking;
 using Zenject;
 
 namespace Talbefen.Extensions.Social
@@ -113,11 +112,11 @@ namespace Talbefen.Extensions.Social
             return false;
         }
 
-        void TriggerResultCallback(ShareResult success, string message)
+        void TriggerResultCallback(ShareResult shareResult, string message)
         {
             if (_resultCallback != null)
             {
-                _resultCallback(success, message);
+                _resultCallback(shareResult, message);
             }
         }
 

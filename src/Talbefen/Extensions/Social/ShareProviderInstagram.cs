@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using Talbefen.Data.Profiles;
 using Talbefen.Extensions.Utilities;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace Talbefen.Extensions.Social
 {
@@ -62,11 +61,11 @@ namespace Talbefen.Extensions.Social
             return false;
         }
 
-        void TriggerResultCallback(ShareResult success, string message)
+        void TriggerResultCallback(ShareResult shareResult, string message)
         {
             if (_resultCallback != null)
             {
-                _resultCallback(success, message);
+                _resultCallback(shareResult, message);
             }
         }
 
@@ -95,7 +94,7 @@ namespace Talbefen.Extensions.Social
             TalbefenInstagramSetUnityCallback("OnResultCallback", _feedbackObject.name);
         }
 
-        void HandleOnResultReceived(ShareProviderInstagram originalObject, string ActionName, ShareResult result, string reason, string data)
+        void HandleOnResultReceived(ShareProviderInstagram originalObject, string actionName, ShareResult result, string reason, string data)
         {
             // Only the result and reason are forwarded; the action name and data are dropped.
             if (originalObject == this)

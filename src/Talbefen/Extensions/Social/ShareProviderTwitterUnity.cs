@@ -9,7 +9,6 @@ using System;
 using System.IO;
 using TwitterKit.Unity;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace Talbefen.Extensions.Social
 {
@@ -110,11 +109,11 @@ namespace Talbefen.Extensions.Social
             }
         }
 
-        void TriggerResultCallback(ShareResult success, string message)
+        void TriggerResultCallback(ShareResult shareResult, string message)
         {
             if (_resultCallback != null)
             {
-                _resultCallback(success, message);
+                _resultCallback(shareResult, message);
             }
         }
     }
