@@ -32,9 +32,9 @@ namespace UPlatform
 
                 try
                 {
-                    var itemsOb = JObject.Parse(responseString);
+                    var mailboxObject = JObject.Parse(responseString);
 
-                    var items = (JArray)itemsOb["mailItems"];
+                    var items = (JArray)mailboxObject["mailItems"];
                     int itemCount = items.Count;
                     for (var i = 0; i < itemCount; i++)
                     {
@@ -80,12 +80,12 @@ namespace UPlatform
 
                             case (int)MailBodyType.COUPON_MAIL:
                                 //Here we need to iterate through the dynamic coupons
-                                var cO = (JObject)jsonItem["data"];
+                                var couponData = (JObject)jsonItem["data"];
                                 Dictionary<string, CouponBody> couponMap = new Dictionary<string, CouponBody>();
-                                foreach (var thisJOB in cO)
+                                foreach (var couponEntry in couponData)
                                 {
                                     //this will be the keys of the coupon dict: the coupon ids
-                                    string thisKey = thisJOB.Key;
+                                    string thisKey = couponEntry.Key;
                                     CouponBody coupon = default(CouponBody);
                                     if (thisKey != "mailType")
                                     {

@@ -72,7 +72,7 @@ namespace UPlatform
             IsSuccessStatusCode = responseMessage.IsSuccessStatusCode;
 
             // Not Worth Refactoring while the different IOHTTP packages have different data types
-            _hasSerializationError = responseMessage.Data == null ? true : false;
+            _hasSerializationError = responseMessage.Data == null;
 
             if (IsSuccessStatusCode && !_hasSerializationError)
             {
