@@ -7,7 +7,6 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using Talbefen.Data.Profiles;
 using Talbefen.Extensions.Utilities;
 using UnityEngine;
 
