@@ -34,9 +34,9 @@ namespace UPlatform
         /// </summary>
         public ReturnedDataSerialiser()
         {
-            var RijndaelCipher = new RijndaelManaged();
-            _encryptionTransform = RijndaelCipher.CreateEncryptor(this._ekb, this._iv);
-            _decryptionTransform = RijndaelCipher.CreateDecryptor(this._ekb, this._iv);
+            var rijndaelCipher = new RijndaelManaged();
+            _encryptionTransform = rijndaelCipher.CreateEncryptor(this._ekb, this._iv);
+            _decryptionTransform = rijndaelCipher.CreateDecryptor(this._ekb, this._iv);
             _UTFEncoder = new System.Text.UTF8Encoding();
             _encrypt_data = true;
         }
@@ -47,9 +47,9 @@ namespace UPlatform
         /// <param name="enc"></param>
         public ReturnedDataSerialiser(bool enc)
         {
-            var RijndaelCipher = new RijndaelManaged();
-            _encryptionTransform = RijndaelCipher.CreateEncryptor(this._ekb, this._iv);
-            _decryptionTransform = RijndaelCipher.CreateDecryptor(this._ekb, this._iv);
+            var rijndaelCipher = new RijndaelManaged();
+            _encryptionTransform = rijndaelCipher.CreateEncryptor(this._ekb, this._iv);
+            _decryptionTransform = rijndaelCipher.CreateDecryptor(this._ekb, this._iv);
             _UTFEncoder = new System.Text.UTF8Encoding();
             _encrypt_data = enc;
         }
